@@ -1,0 +1,11 @@
+using System.Windows;
+
+namespace 빛나플레이어
+{
+    /// <summary>
+    /// App
+    /// </summary>
+    public partial class App : Application
+    {
+    }
+}
