@@ -87,7 +87,7 @@ namespace 빛나플레이어
             r6 = new Rectangle(118, 45, 144, 45);
             r7 = new Rectangle(236, 45, 144, 45);
             InitializeComponent();
-            dg.SelectionUnit = DataGridSelectionUnit.Cell;
+            dg.SelectionUnit = DataGridSelectionUnit.FullRow;
             dg.SelectionMode = DataGridSelectionMode.Single;
             w1 = new Window1(this);
             w1.Show();
