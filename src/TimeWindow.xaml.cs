@@ -19,7 +19,9 @@ namespace 빛나플레이어
             InitializeComponent();
             Title = title;
             this.message.Content = message;
+            // The preset is selected, so typed seconds replace it.
             tb.Text = mw.input.ToString();
+            tb.SelectAll();
             tb.Focus();
         }
 
