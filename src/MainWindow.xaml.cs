@@ -361,7 +361,7 @@ namespace 빛나플레이어
         private void chkRunProgram_Click(object sender, RoutedEventArgs e)
         {
             if (chkRunProgram.IsChecked == true)
-                runRegKey.SetValue("빛나플레이어", Environment.CurrentDirectory + @"\" + AppDomain.CurrentDomain.FriendlyName);
+                runRegKey.SetValue("빛나플레이어", Environment.ProcessPath);
             else
                 runRegKey.DeleteValue("빛나플레이어", false);
         }
@@ -450,10 +450,12 @@ namespace 빛나플레이어
         }
 
         /// <summary>
-        /// Closing the main window ends the whole app, including the separate output window.
+        /// Closing the main window ends the whole app, including the separate output window. The
+        /// playback thread is told to stop, so it does not keep the process alive.
         /// </summary>
         private void Window_Closed(object sender, EventArgs e)
         {
+            play = false;
             System.Windows.Application.Current.Shutdown();
         }
 

@@ -43,14 +43,19 @@ namespace 빛나플레이어
         /// </summary>
         private void 제출()
         {
-            // X and Y are stored as signed 16-bit values, width and height as unsigned ones.
-            // Values above 32767 or 65535 throw OverflowException.
-            빛나플레이어.Properties.Settings.Default.x = Convert.ToInt16(tx.Text);
-            빛나플레이어.Properties.Settings.Default.y = Convert.ToInt16(ty.Text);
-            빛나플레이어.Properties.Settings.Default.w = Convert.ToUInt16(tw.Text);
-            빛나플레이어.Properties.Settings.Default.h = Convert.ToUInt16(th.Text);
-            빛나플레이어.Properties.Settings.Default.Save();
-            this.DialogResult = true;
+            // X and Y are stored as signed 16-bit values, width and height as unsigned ones. An
+            // empty box, non-digit text or a value above 32767 or 65535 keeps the dialog open and
+            // the settings unchanged.
+            if (short.TryParse(tx.Text, out short x) && short.TryParse(ty.Text, out short y)
+                && ushort.TryParse(tw.Text, out ushort w) && ushort.TryParse(th.Text, out ushort h))
+            {
+                빛나플레이어.Properties.Settings.Default.x = x;
+                빛나플레이어.Properties.Settings.Default.y = y;
+                빛나플레이어.Properties.Settings.Default.w = w;
+                빛나플레이어.Properties.Settings.Default.h = h;
+                빛나플레이어.Properties.Settings.Default.Save();
+                this.DialogResult = true;
+            }
         }
 
         private void Button_Click(object sender, RoutedEventArgs e)
