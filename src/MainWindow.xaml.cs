@@ -12,7 +12,6 @@ using System.Windows.Threading;
 using System.Xml.Serialization;
 using Vlc.DotNet.Core;
 using Vlc.DotNet.Wpf;
-using Color = System.Drawing.Color;
 using Rectangle = System.Drawing.Rectangle;
 
 namespace 빛나플레이어
