@@ -114,10 +114,10 @@ namespace 빛나플레이어
                 chkRunProgram.IsChecked = true;
             }
 
-            DispatcherTimer timer2 = new System.Windows.Threading.DispatcherTimer();
-            timer2.Tick += new EventHandler(timer_Tick2);
-            timer2.Interval = TimeSpan.FromMilliseconds(5000);
-            timer2.Start();
+            DispatcherTimer timer = new System.Windows.Threading.DispatcherTimer();
+            timer.Tick += new EventHandler(timer_Tick2);
+            timer.Interval = TimeSpan.FromMilliseconds(5000);
+            timer.Start();
 
             dg.ItemsSource = mylist;
             // Autoplay runs only when the last project path still exists on disk. The start button
@@ -190,7 +190,7 @@ namespace 빛나플레이어
                 {
                     Stopwatch stopwatch = new Stopwatch();
                     long waiting;
-                    string beforeTime = "";
+                    string beforeSort = "";
                     while (play)
                     {
                         Dispatcher.Invoke(new Action(() =>
@@ -283,7 +283,7 @@ namespace 빛나플레이어
                                 }
                                 break;
                         }
-                        beforeTime = mylist[play_r].sort;
+                        beforeSort = mylist[play_r].sort;
                         stopwatch.Reset();
                         play_r += 1;
                         // Wraps to the first row, so the list loops until stopped.
@@ -385,12 +385,12 @@ namespace 빛나플레이어
         /// </summary>
         private void load(string loc)
         {
-            XmlSerializer serializer2 = new XmlSerializer(typeof(ObservableCollection<Myd>));
+            XmlSerializer serializer = new XmlSerializer(typeof(ObservableCollection<Myd>));
             filename.Content = loc;
             using (StreamReader r = new StreamReader(loc))
             {
                 dg.ItemsSource = null;
-                mylist = (ObservableCollection<Myd>)serializer2.Deserialize(r);
+                mylist = (ObservableCollection<Myd>)serializer.Deserialize(r);
                 dg.ItemsSource = mylist;
 
                 빛나플레이어.Properties.Settings.Default.프로젝트경로 = loc;
@@ -538,12 +538,12 @@ namespace 빛나플레이어
                 // time stays 0.
                 using (var shell = Microsoft.WindowsAPICodePack.Shell.ShellObject.FromParsingName(openFileDialog1.FileName))
                 {
-                    var timeWidth = shell.Properties.System.Media.Duration;
-                    string time2 = timeWidth.FormatForDisplay(Microsoft.WindowsAPICodePack.Shell.PropertySystem.PropertyDescriptionFormatOptions.None);
+                    var duration = shell.Properties.System.Media.Duration;
+                    string durationText = duration.FormatForDisplay(Microsoft.WindowsAPICodePack.Shell.PropertySystem.PropertyDescriptionFormatOptions.None);
 
-                    if (time2 != null)
+                    if (durationText != null)
                     {
-                        string[] str_time = time2.Split(":");
+                        string[] str_time = durationText.Split(":");
                         if (str_time.Length > 2 && str_time[2] != null)
                         {
                             total_time = Convert.ToInt32(str_time[0]) * 3600 + Convert.ToInt32(str_time[1]) * 60 + Convert.ToInt32(str_time[2]);
